@@ -242,15 +242,15 @@ namespace FitmentDesk
                 if (_settings.IsVip && _settings.HasApiKey)
                 {
                     Logger.Log("VIP activated, loading vehicle brands...");
-                    await LoadBrands();
+                    await LoadBrandsAsync();
                 }
                 else
                 {
                     // This shows the loader briefly, then UpdateUIMode sets the screen for the
                     // non-VIP or keyless case.
-                    ShowLoading(I18n.Translate("loading"));
+                    SetLoading(true);
                     await Task.Delay(350); // Let UI settle for a premium feeling launch transition
-                    HideLoading();
+                    SetLoading(false);
                     UpdateUIMode();
                 }
             };

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Threading.Tasks;
 using System.Web.Script.Serialization;
 using System.Windows;
 using System.Windows.Controls;
@@ -74,7 +75,7 @@ namespace FitmentDesk
         // Cascade selection events
         // -----------------------------------------------------------------------
 
-        private async void BatteryType_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private async Task OnBatteryTypeSelectedAsync()
         {
             try
             {
@@ -98,7 +99,7 @@ namespace FitmentDesk
             }
         }
 
-        private async void Brand_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private async Task OnBrandSelectedAsync()
         {
             try
             {
@@ -120,7 +121,7 @@ namespace FitmentDesk
             }
         }
 
-        private async void Model_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private async Task OnModelSelectedAsync()
         {
             try
             {
@@ -145,7 +146,7 @@ namespace FitmentDesk
             }
         }
 
-        private async void Year_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private async Task OnYearSelectedAsync()
         {
             try
             {
@@ -172,7 +173,7 @@ namespace FitmentDesk
             }
         }
 
-        private async void Modification_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private async Task OnModificationSelectedAsync()
         {
             try
             {
@@ -230,6 +231,35 @@ namespace FitmentDesk
             {
                 DebugWindow.ShowExceptionDialog("CategoryTab_Click", ex);
             }
+        }
+
+        /// <summary>
+        /// The start screen without a purchased key, where no catalogue is requested: the demo
+        /// badge, the demo banner unless it was dismissed, and the settings panel opened so a key
+        /// can be entered or the demo key inserted and saved (saving loads the brands).
+        /// </summary>
+        private void UpdateUIMode()
+        {
+            _bdDemoBadge.Visibility = Visibility.Visible;
+            if (!_isDemoBannerDismissed) _bdDemoBanner.Visibility = Visibility.Visible;
+            _pnlSettings.Visibility = Visibility.Visible;
+        }
+
+        private void ResetDropdown(SearchableSelect select, string placeholder)
+        {
+            select.Clear();
+            select.Placeholder = placeholder;
+        }
+
+        /// <summary>
+        /// After the clear button has kept the brand, loads that brand's models again. Without a
+        /// brand there is nothing to load.
+        /// </summary>
+        private async Task ExecuteFetchAllTiresAsync()
+        {
+            ComboBoxItemData brand = _cbBrands.SelectedItem;
+            if (brand == null) return;
+            await LoadModelsAsync(brand.Id);
         }
     }
 }

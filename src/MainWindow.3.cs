@@ -250,10 +250,10 @@ namespace FitmentDesk
                 // Set after saving so the logger matches the stored setting before any requests
                 // run.
                 Logger.IsEnabled = _settings.EnableLogging;
-                _tbSettingsResult.Text = I18n.Translate("msg_settings_saved");
+                _tbSettingsResult.Text = I18n.Translate("msg_saved");
                 // Categories reload with the new URL and key first. The status check runs after
                 // that load finishes.
-                await LoadCategoriesAsync();
+                await LoadBrandsAsync();
                 await CheckApiStatusAsync();
             };
             setActions.Children.Add(_btnSave);
@@ -354,7 +354,7 @@ namespace FitmentDesk
                 ResetDropdown(_cbModels, I18n.Translate("placeholder_model"));
                 _spYearGroup.Visibility = Visibility.Visible;
                 _spModGroup.Visibility = Visibility.Visible;
-                ResetResultPanel();
+                ResetResults();
                 // Only the two tire categories reload results after clearing; the other categories
                 // are left with an empty result panel.
                 if (_activeCategory == "tires" || _activeCategory == "moto_tires")

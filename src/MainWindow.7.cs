@@ -112,7 +112,7 @@ namespace FitmentDesk
         /// The probe always queries tire brands, whatever the active category is, and it asks for
         /// the server's default page only.
         /// </summary>
-        private async Task LoadStatusAsync(bool showInSettings = false)
+        private async Task CheckApiStatusAsync(bool showInSettings = true)
         {
             _tbStatus.Text = I18n.Translate("api_checking");
             string endpoint = "/v1/tires/brands";

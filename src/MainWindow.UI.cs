@@ -269,19 +269,6 @@ namespace FitmentDesk
         }
 
         // ── Тест связи с API и обработка лимитов запросов ──
-        private async System.Threading.Tasks.Task<ApiResult> RequestApiAsync(string endpoint)
-        {
-            // Trimming the trailing slash keeps the joined path to a single slash, so a base
-            // ending in "/" and one without it give the same URL. The endpoint is expected to
-            // start with "/".
-            string url = _settings.BaseUrl.TrimEnd('/') + "/api/v1" + endpoint;
-            var res = await App.Api.GetAsync(url);
-            // Every request goes through here, so any call can change the status dot, the quota
-            // text, the demo banner and the rate-limit lock.
-            UpdateStatusFromApiResult(res);
-            return res;
-        }
-
         private void UpdateStatusFromApiResult(ApiResult res)
         {
             if (res.Success)
@@ -335,9 +322,9 @@ namespace FitmentDesk
                 I18n.GetLanguageCode(I18n.CurrentLanguage));
         }
 
-        private async System.Threading.Tasks.Task TestConnectionAsync(bool showInSettings)
+        private async System.Threading.Tasks.Task TestConnectionAsync(bool showStatus)
         {
-            string url = _settings.BaseUrl.TrimEnd('/') + "/api/v1/meta/battery-transport-types";
+            string url = "/v1/meta/battery-transport-types";
             // With no API key, no request is sent. A demo result with a quota of 60 of 60 is built
             // instead, so the lock can never fire in this branch, and the footer shows a ping of 0
             // ms.
@@ -350,12 +337,12 @@ namespace FitmentDesk
                     ResponseTimeMs = 0,
                     RateLimitLimit = "60",
                     RateLimitRemaining = "60",
-                    Error = null
+                    ErrorMessage = null
                 });
             }
             else
             {
-                var res = await App.Api.GetAsync(url);
+                var res = await RequestApiAsync(url);
                 UpdateStatusFromApiResult(res);
             }
         }
@@ -595,6 +582,173 @@ namespace FitmentDesk
             // the fade from 0.
             var anim = new DoubleAnimation(0, 1, TimeSpan.FromMilliseconds(200));
             _overlayRateLimitLock.BeginAnimation(UIElement.OpacityProperty, anim);
+        }
+
+        private void AddCategoryTab(string key, string textKey, bool isSelected = false)
+        {
+            Button btn = CreateTabButton(I18n.Translate(textKey), isSelected);
+            // ApplyLocalization re-translates each tab from its Tag.
+            btn.Tag = textKey;
+            btn.Click += (s, e) => CategoryTabClick(key);
+            _tabButtons[key] = btn;
+            _navTabsPanel.Children.Add(btn);
+        }
+
+        /// <summary>
+        /// Shows only the filter groups the active category uses and numbers them in order:
+        /// batteries start with the transport type, moto tyres stop at the year, wipers have no year.
+        /// </summary>
+        private void UpdateFilterStepLabels()
+        {
+            bool hasType = _activeCategory == "batteries";
+            bool hasYear = _activeCategory == "tires" || _activeCategory == "moto_tires";
+            bool hasMod = _activeCategory != "moto_tires";
+            _spBatteryTypeGroup.Visibility = hasType ? Visibility.Visible : Visibility.Collapsed;
+            _spYearGroup.Visibility = hasYear ? Visibility.Visible : Visibility.Collapsed;
+            _spModGroup.Visibility = hasMod ? Visibility.Visible : Visibility.Collapsed;
+
+            int step = 1;
+            if (hasType) _tbLblBatteryType.Text = $"{step++}. {I18n.Translate("lbl_transport_type")}:";
+            _tbLblBrand.Text = $"{step++}. {I18n.Translate("lbl_brand")}:";
+            _tbLblModel.Text = $"{step++}. {I18n.Translate("lbl_model")}:";
+            if (hasYear) _tbLblYear.Text = $"{step++}. {I18n.Translate("lbl_year")}:";
+            if (hasMod) _tbLblMod.Text = $"{step++}. {I18n.Translate("lbl_modification")}:";
+        }
+
+        private void PopulateBatteryTransportTypes()
+        {
+            // The ids are the battery API's path segments.
+            var items = new System.Collections.Generic.List<ComboBoxItemData>();
+            foreach (string type in new[] { "cars", "moto", "truck", "boat" })
+                items.Add(new ComboBoxItemData { Id = type, Title = I18n.Translate("transport_" + type) });
+            _cbBatteryType.SetItems(items);
+            _cbBatteryType.SelectedItem = items.Find(i => (string)i.Id == _activeBatteryType);
+        }
+
+        private void PopulateThemeItems()
+        {
+            _cbTheme.Items.Clear();
+            foreach (string theme in new[] { "system", "light", "dark" })
+            {
+                var item = new ComboBoxItemData { Id = theme, Title = I18n.Translate("theme_" + theme) };
+                _cbTheme.Items.Add(item);
+                if (theme == _settings.Theme) _cbTheme.SelectedItem = item;
+            }
+        }
+
+        /// <summary>
+        /// Colours every part that BuildUI leaves uncoloured for the saved theme, then renders the
+        /// results or the empty prompt again, since their cards bake their colours in.
+        /// </summary>
+        private void ApplyCurrentTheme()
+        {
+            bool isLight = AppStyles.ResolveIsLight(_settings.Theme);
+            SolidColorBrush Pick(string light, string dark) => new SolidColorBrush((Color)ColorConverter.ConvertFromString(isLight ? light : dark));
+
+            Background = Pick("#F1F5F9", "#0A0F1A");
+
+            _headerBorder.Background = Pick("#FFFFFF", "#0E1626");
+            _headerBorder.BorderBrush = Pick("#E2E8F0", "#1E2A3E");
+            _tbMainTitle.Foreground = Pick("#0F172A", "#FFFFFF");
+            foreach (Border pill in new[] { _statusPill, _limitPill })
+            {
+                pill.Background = Pick("#F8FAFC", "#111827");
+                pill.BorderBrush = Pick("#E2E8F0", "#1F2937");
+            }
+            _tbStatus.Foreground = Pick("#334155", "#CBD5E1");
+            _tbRateLimit.Foreground = Pick("#334155", "#CBD5E1");
+            _bdDemoBadge.Background = Pick("#EEF2FF", "#1E1B4B");
+            _bdDemoBadge.BorderBrush = Pick("#C7D2FE", "#3730A3");
+            _tbDemoText.Foreground = Pick("#4338CA", "#A5B4FC");
+
+            _pnlSettings.Background = Pick("#F8FAFC", "#0E1626");
+            _pnlSettings.BorderBrush = Pick("#E2E8F0", "#1E2A3E");
+            foreach (Control text in new Control[] { _txtBaseUrl, _txtApiKey })
+            {
+                text.Background = Pick("#FFFFFF", "#111827");
+                text.Foreground = Pick("#0F172A", "#F9FAFB");
+                text.BorderBrush = Pick("#CBD5E1", "#374151");
+                text.Padding = new Thickness(8, 6, 8, 6);
+            }
+            _txtBaseUrl.CaretBrush = _txtApiKey.CaretBrush = Pick("#0F172A", "#F9FAFB");
+            _chkEnableLogging.Foreground = Pick("#334155", "#CBD5E1");
+
+            _navBorder.Background = Pick("#F1F5F9", "#0A0F1A");
+            foreach (var kvp in _tabButtons)
+                UpdateTabButtonVisual(kvp.Value, kvp.Key == _activeCategory, isLight);
+
+            _filterBorder.Background = Pick("#FFFFFF", "#0E1626");
+            _filterBorder.BorderBrush = Pick("#E2E8F0", "#1E2A3E");
+            foreach (SearchableSelect select in new[] { _cbBatteryType, _cbBrands, _cbModels, _cbYears, _cbModifications })
+                select.ApplyTheme(isLight);
+
+            _carTitlePill.Background = Pick("#FFFFFF", "#0E1626");
+            _carTitlePill.BorderBrush = Pick("#E2E8F0", "#1E2A3E");
+            foreach (Button action in new[] { _btnCopy, _btnPrint, _btnSavePdf })
+            {
+                action.Background = Pick("#FFFFFF", "#131D31");
+                action.BorderBrush = Pick("#CBD5E1", "#1E2C44");
+                action.BorderThickness = new Thickness(1);
+                action.Foreground = Pick("#0F172A", "#E5E7EB");
+            }
+
+            _bdDemoBanner.Background = Pick("#FFFBEB", "#231A06");
+            _bdDemoBanner.BorderBrush = Pick("#FDE68A", "#78350F");
+            _tbDemoBannerDesc.Foreground = Pick("#B45309", "#FDE68A");
+            _btnDemoBannerBuy.Background = _btnLockBuy.Background = Pick("#D97706", "#B45309");
+            _btnDemoBannerBuy.Foreground = _btnLockBuy.Foreground = Brushes.White;
+            _btnDemoBannerClose.Background = _btnLockSettings.Background = Pick("#F1F5F9", "#1E293B");
+            _btnDemoBannerClose.BorderBrush = _btnLockSettings.BorderBrush = Pick("#CBD5E1", "#334155");
+
+            _footerBorder.Background = Pick("#FFFFFF", "#0E1626");
+            _footerBorder.BorderBrush = Pick("#E2E8F0", "#1E2A3E");
+            // The link gets the colours its MouseLeave handler restores.
+            _tbFooterLink.Foreground = Pick("#2563EB", "#38BDF8");
+            _linkBorder.Background = Brushes.Transparent;
+
+            foreach (Border card in new[] { _preloaderCard, _lockCard })
+            {
+                card.Background = Pick("#FFFFFF", "#0F172A");
+                card.BorderBrush = Pick("#E2E8F0", "#334155");
+            }
+
+            // The remaining texts share the main and the muted text colour.
+            foreach (TextBlock tb in new[] { _tbSettingsTitle, _tbLblBaseUrl, _tbLblApiKey, _tbLblBatteryType, _tbLblBrand, _tbLblModel, _tbLblYear, _tbLblMod, _tbCarTitle, _tbLockTitle, _tbPreloaderText })
+                tb.Foreground = Pick("#0F172A", "#F9FAFB");
+            foreach (TextBlock tb in new[] { _tbFooterInfo, _tbFooterLinkIcon, _tbLockDesc })
+                tb.Foreground = Pick("#64748B", "#94A3B8");
+            _tbDemoBannerTitle.Foreground = Pick("#92400E", "#FCD34D");
+            _btnDemoBannerClose.Foreground = _btnLockSettings.Foreground = Pick("#475569", "#CBD5E1");
+
+            if (_currentDetails != null)
+                RenderFitmentResults();
+            else
+                ShowEmptyState(GetEmptyPromptText());
+        }
+
+        /// <summary>
+        /// The header logo: app.ico or logo.png beside the executable, else the embedded resource
+        /// of either name; null where there is none.
+        /// </summary>
+        private ImageSource LoadAppLogoSource()
+        {
+            try
+            {
+                foreach (string name in new[] { "app.ico", "logo.png" })
+                {
+                    string path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name);
+                    if (System.IO.File.Exists(path))
+                        return System.Windows.Media.Imaging.BitmapFrame.Create(new Uri(path, UriKind.Absolute));
+                }
+                var asm = System.Reflection.Assembly.GetExecutingAssembly();
+                System.IO.Stream resStream = asm.GetManifestResourceStream("app.ico") ?? asm.GetManifestResourceStream("logo.png");
+                if (resStream != null) return System.Windows.Media.Imaging.BitmapFrame.Create(resStream);
+            }
+            catch (Exception ex)
+            {
+                Logger.LogException("LoadAppLogoSource", ex);
+            }
+            return null;
         }
     }
 }
