@@ -251,7 +251,7 @@ namespace FitmentDesk
                 // run.
                 Logger.IsEnabled = _settings.EnableLogging;
                 _tbSettingsResult.Text = I18n.Translate("msg_saved");
-                // Categories reload with the new URL and key first. The status check runs after
+                // Brands reload with the new URL and key first. The status check runs after
                 // that load finishes.
                 await LoadBrandsAsync();
                 await CheckApiStatusAsync();

@@ -668,7 +668,6 @@ namespace FitmentDesk
                 text.Background = Pick("#FFFFFF", "#111827");
                 text.Foreground = Pick("#0F172A", "#F9FAFB");
                 text.BorderBrush = Pick("#CBD5E1", "#374151");
-                text.Padding = new Thickness(8, 6, 8, 6);
             }
             _txtBaseUrl.CaretBrush = _txtApiKey.CaretBrush = Pick("#0F172A", "#F9FAFB");
             _chkEnableLogging.Foreground = Pick("#334155", "#CBD5E1");

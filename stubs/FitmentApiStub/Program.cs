@@ -167,8 +167,6 @@ static JsonObject List(IEnumerable<JsonNode> items, int limit, int page, params 
     return new JsonObject
     {
         ["items"] = pageItems,
-        ["page"] = page,
-        ["total"] = all.Count,
         ["total_pages"] = Math.Max(1, (all.Count + limit - 1) / limit)
     };
 }
