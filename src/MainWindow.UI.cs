@@ -693,11 +693,13 @@ namespace FitmentDesk
 
             _bdDemoBanner.Background = Pick("#FFFBEB", "#231A06");
             _bdDemoBanner.BorderBrush = Pick("#FDE68A", "#78350F");
+            _tbDemoBannerTitle.Foreground = Pick("#92400E", "#FCD34D");
             _tbDemoBannerDesc.Foreground = Pick("#B45309", "#FDE68A");
             _btnDemoBannerBuy.Background = _btnLockBuy.Background = Pick("#D97706", "#B45309");
             _btnDemoBannerBuy.Foreground = _btnLockBuy.Foreground = Brushes.White;
             _btnDemoBannerClose.Background = _btnLockSettings.Background = Pick("#F1F5F9", "#1E293B");
             _btnDemoBannerClose.BorderBrush = _btnLockSettings.BorderBrush = Pick("#CBD5E1", "#334155");
+            _btnDemoBannerClose.Foreground = _btnLockSettings.Foreground = Pick("#475569", "#CBD5E1");
 
             _footerBorder.Background = Pick("#FFFFFF", "#0E1626");
             _footerBorder.BorderBrush = Pick("#E2E8F0", "#1E2A3E");
@@ -716,8 +718,6 @@ namespace FitmentDesk
                 tb.Foreground = Pick("#0F172A", "#F9FAFB");
             foreach (TextBlock tb in new[] { _tbFooterInfo, _tbFooterLinkIcon, _tbLockDesc })
                 tb.Foreground = Pick("#64748B", "#94A3B8");
-            _tbDemoBannerTitle.Foreground = Pick("#92400E", "#FCD34D");
-            _btnDemoBannerClose.Foreground = _btnLockSettings.Foreground = Pick("#475569", "#CBD5E1");
 
             if (_currentDetails != null)
                 RenderFitmentResults();
