@@ -18,7 +18,6 @@ namespace FitmentDesk
             if (!IsEnabled) return;
             string line = DateTime.Now.ToString("HH:mm:ss.fff") + "  " + message;
             lock (_lines) _lines.Add(line);
-            System.Diagnostics.Debug.WriteLine(line);
         }
 
         public static void LogException(string context, Exception ex)
