@@ -450,7 +450,7 @@ namespace FitmentDesk
                 spList.Children.Add(CreateSpecRow(I18n.Translate("spec_drilling"), FormatVal(wheelSpecs["drilling"], null), true));
                 spList.Children.Add(CreateSpecRow(I18n.Translate("spec_dia"), FormatVal(wheelSpecs["dia"], "mm"), false));
                 spList.Children.Add(CreateSpecRow(I18n.Translate("spec_bolt"), FormatVal(wheelSpecs["bolt_size"], null), false));
-                headSpec.Child = spList;
+                ((StackPanel)headSpec.Child).Children.Add(spList);
                 leftPanel.Children.Add(headSpec);
             }
 
@@ -474,7 +474,7 @@ namespace FitmentDesk
                         string axle = itm.ContainsKey("axle_title") ? FormatAxleTitle(itm["axle_title"]) : "";
                         containerF.Children.Add(CreateBadgeRow(s, axle, "#ECFDF5", "#047857", "#064E3B", "#34D399"));
                     }
-                    headTireF.Child = containerF;
+                    ((StackPanel)headTireF.Child).Children.Add(containerF);
                     leftPanel.Children.Add(headTireF);
                 }
 
@@ -493,7 +493,7 @@ namespace FitmentDesk
                         string axle = itm.ContainsKey("axle_title") ? FormatAxleTitle(itm["axle_title"]) : "";
                         containerT.Children.Add(CreateBadgeRow(s, axle, "#F5F3FF", "#6D28D9", "#3B0764", "#C4B5FD"));
                     }
-                    headTireT.Child = containerT;
+                    ((StackPanel)headTireT.Child).Children.Add(containerT);
                     rightPanel.Children.Add(headTireT);
                 }
             }
@@ -529,7 +529,7 @@ namespace FitmentDesk
                         }
                     }
                 }
-                headWheelW.Child = containerW;
+                ((StackPanel)headWheelW.Child).Children.Add(containerW);
                 rightPanel.Children.Add(headWheelW);
             }
 

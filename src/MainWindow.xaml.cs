@@ -51,7 +51,7 @@ namespace FitmentDesk
                     frontBadges.Children.Add(CreateBadgeRow(displaySize, sizeSystemLabel, "#ECFDF5", "#047857", "#064E3B", "#34D399"));
                 }
             }
-            frontCard.Child = frontBadges;
+            ((StackPanel)frontCard.Child).Children.Add(frontBadges);
             frontPanel.Children.Add(frontCard);
 
             // Rear
@@ -71,7 +71,7 @@ namespace FitmentDesk
                     rearBadges.Children.Add(CreateBadgeRow(displaySize, sizeSystemLabel, "#EFF6FF", "#1D4ED8", "#1E3A8A", "#93C5FD"));
                 }
             }
-            rearCard.Child = rearBadges;
+            ((StackPanel)rearCard.Child).Children.Add(rearBadges);
             rearPanel.Children.Add(rearCard);
 
             Grid.SetColumn(frontPanel, 0);
@@ -147,7 +147,7 @@ namespace FitmentDesk
             lensSp.Children.Add(CreateSpecRow(I18n.Translate("wiper_driver"), FormatVal(fd["driver_length"], "mm"), true));
             lensSp.Children.Add(CreateSpecRow(I18n.Translate("wiper_passenger"), FormatVal(fd["passenger_length"], "mm"), true));
             lensSp.Children.Add(CreateSpecRow(I18n.Translate("wiper_rear"), FormatVal(fd["rear_length"], "mm"), false));
-            lensCard.Child = lensSp;
+            ((StackPanel)lensCard.Child).Children.Add(lensSp);
             leftPanel.Children.Add(lensCard);
 
             var mountCard = CreateModernCard(I18n.Translate("card_wiper_mount"), "#059669");
@@ -163,7 +163,7 @@ namespace FitmentDesk
             // badge.
             var imgBorder = CreateMountImagePreview(imgUrl, localFallback, mountType);
             if (imgBorder != null) mountSp.Children.Add(imgBorder);
-            mountCard.Child = mountSp;
+            ((StackPanel)mountCard.Child).Children.Add(mountSp);
             rightPanel.Children.Add(mountCard);
 
             Grid.SetColumn(leftPanel,  0);
@@ -195,7 +195,7 @@ namespace FitmentDesk
                 var specSp = new StackPanel();
                 specSp.Children.Add(CreateSpecRow(I18n.Translate("battery_capacity"), FormatBatteryCapacity(specs["capacity"], specs["unit"]), true));
                 specSp.Children.Add(CreateSpecRow(I18n.Translate("battery_polarity"), FormatPolarity(specs["polarity"]), true));
-                specCard.Child = specSp;
+                ((StackPanel)specCard.Child).Children.Add(specSp);
                 leftPanel.Children.Add(specCard);
             }
             if (bd.ContainsKey("sizes"))
@@ -214,7 +214,7 @@ namespace FitmentDesk
                         isMain ? "#EFF6FF" : "#F1F5F9", isMain ? "#1D4ED8" : "#475569",
                         isMain ? "#1E3A8A" : "#1E293B", isMain ? "#93C5FD" : "#CBD5E1"));
                 }
-                sizeCard.Child = sizeSp;
+                ((StackPanel)sizeCard.Child).Children.Add(sizeSp);
                 rightPanel.Children.Add(sizeCard);
             }
 
