@@ -148,9 +148,14 @@ namespace FitmentDesk
 
             BuildPopup();
 
+            // A press while the popup is open only closes it (the popup holds the mouse), so its
+            // release must not open it again: only a press made while closed lets the release toggle.
+            bool pressedHere = false;
+            PreviewMouseLeftButtonDown += (s, e) => pressedHere = !_popup.IsOpen;
             MouseLeftButtonUp += (s, e) =>
             {
-                if (!IsEnabled) return;
+                if (!IsEnabled || !pressedHere) return;
+                pressedHere = false;
                 TogglePopup();
             };
 
