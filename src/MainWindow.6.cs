@@ -33,6 +33,9 @@ namespace FitmentDesk
                 if (sfd.ShowDialog() != true) return;
                 
                 string targetPdfPath = sfd.FileName;
+                // The dialog has confirmed the overwrite; the old file goes first so that it can't
+                // pass the checks below as the new export.
+                System.IO.File.Delete(targetPdfPath);
                 Logger.Log("Starting PDF export to: " + targetPdfPath);
 
                 // 1. Готуємо тимчасову папку
@@ -77,8 +80,10 @@ namespace FitmentDesk
                     using (var p = System.Diagnostics.Process.Start(psi))
                     {
                         // Чекаємо завершення процесу (до 15 секунд)
-                        p.WaitForExit(15000);
-                        Logger.Log("PDF generator exited with code: " + p.ExitCode);
+                        // A browser still running has no exit code yet; the file check below
+                        // decides the outcome either way.
+                        if (p.WaitForExit(15000))
+                            Logger.Log("PDF generator exited with code: " + p.ExitCode);
                     }
                     
                     // Перевіряємо, чи створився файл PDF
