@@ -139,6 +139,7 @@ namespace FitmentDesk
         private Border _footerBorder;
         private TextBlock _tbFooterInfo;
         private TextBlock _tbToast;
+        private DispatcherTimer _toastTimer;
         private Border _linkBorder;
         private TextBlock _tbFooterLink;
         private TextBlock _tbFooterLinkIcon;

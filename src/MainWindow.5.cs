@@ -164,8 +164,11 @@ namespace FitmentDesk
             _tbToast.Text = msg;
             // Each call starts its own timer, which ticks on the dispatcher thread and can
             // therefore set _tbToast directly. The handler stops it after the first tick, so it
-            // clears the text once, 3 seconds later.
+            // clears the text once, 3 seconds later. The previous toast's timer is stopped first,
+            // so it cannot clear this newer toast early.
+            if (_toastTimer != null) _toastTimer.Stop();
             DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(3) };
+            _toastTimer = timer;
             timer.Tick += (s, e) =>
             {
                 _tbToast.Text = "";
