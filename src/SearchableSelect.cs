@@ -624,17 +624,6 @@ namespace FitmentDesk
             _listBox.ItemContainerStyle = style;
         }
     }
-    // ========== API CLIENT ==========
-    public class ApiResult
-    {
-        public bool Success { get; set; }
-        public string ErrorMessage { get; set; }
-        public Dictionary<string, object> Data { get; set; }
-        public string RateLimitRemaining { get; set; }
-        public string RateLimitLimit { get; set; }
-        public bool IsDemoMode { get; set; }
-        public long ResponseTimeMs { get; set; }
-    }
 
     /// <summary>
     /// A single option. Title is used for display and filtering, while Id and Extra are carried
