@@ -255,7 +255,7 @@ namespace FitmentDesk
         /// After the clear button has kept the brand, loads that brand's models again. Without a
         /// brand there is nothing to load.
         /// </summary>
-        private async Task ExecuteFetchAllTiresAsync()
+        private async Task ReloadSelectedBrandModelsAsync()
         {
             ComboBoxItemData brand = _cbBrands.SelectedItem;
             if (brand == null) return;

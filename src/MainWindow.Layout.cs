@@ -355,10 +355,10 @@ namespace FitmentDesk
                 _spYearGroup.Visibility = Visibility.Visible;
                 _spModGroup.Visibility = Visibility.Visible;
                 ResetResults();
-                // Only the two tire categories reload results after clearing; the other categories
-                // are left with an empty result panel.
+                // Only the two tire categories reload the brand's models after clearing; the other
+                // categories are left with an empty result panel.
                 if (_activeCategory == "tires" || _activeCategory == "moto_tires")
-                    await ExecuteFetchAllTiresAsync();
+                    await ReloadSelectedBrandModelsAsync();
             };
             sClearStack.Children.Add(_btnClearFilters);
             gridFilters.Children.Add(sClearStack);
@@ -451,7 +451,7 @@ namespace FitmentDesk
                 Cursor = System.Windows.Input.Cursors.Hand,
                 Margin = new Thickness(0, 0, 10, 0)
             };
-            _btnDemoBannerBuy.Click += OpenDemoBanner;
+            _btnDemoBannerBuy.Click += OpenDemoBannerLink;
             bannerActions.Children.Add(_btnDemoBannerBuy);
 
             _btnDemoBannerClose = new Button

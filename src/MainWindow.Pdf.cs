@@ -532,7 +532,7 @@ namespace FitmentDesk
 
         // ===== WEBSITE LINK (Demo Banner + Footer) =====
 
-        private static void OpenDemoBanner(object s, RoutedEventArgs e)
+        private static void OpenDemoBannerLink(object s, RoutedEventArgs e)
         {
             try
             {
@@ -563,7 +563,7 @@ namespace FitmentDesk
 
         // ===== SETTINGS HOVER FLYOUT =====
 
-        private void HideSettingsPanel(object ts, EventArgs te)
+        private void HideSettingsPanel(object sender, EventArgs e)
         {
             // The timer is stopped first so it cannot fire again for a panel that is already
             // hidden.
