@@ -166,7 +166,7 @@ namespace FitmentDesk
                             {
                                 foreach (var obj in rawItems)
                                 {
-                                    if (obj is Dictionary<string, object>) allItems.Add((Dictionary<string, object>)obj);
+                                    if (obj is Dictionary<string, object> item) allItems.Add(item);
                                 }
                             }
                         }

@@ -79,7 +79,7 @@ namespace FitmentDesk
         {
             try
             {
-                ComboBoxItemData btItem = _cbBatteryType.SelectedItem as ComboBoxItemData;
+                ComboBoxItemData btItem = _cbBatteryType.SelectedItem;
                 if (btItem == null) return;
                 string newType = Convert.ToString(btItem.Id);
                 // Choosing the same transport type again keeps the current cascade and the loaded
@@ -110,7 +110,7 @@ namespace FitmentDesk
                 _cbModels.Clear();
                 _cbYears.Clear();
                 _cbModifications.Clear();
-                ComboBoxItemData brand = _cbBrands.SelectedItem as ComboBoxItemData;
+                ComboBoxItemData brand = _cbBrands.SelectedItem;
                 if (brand == null) return;
                 Logger.Log(string.Format("Brand selected: {0} (Id={1})", brand.Title, brand.Id));
                 await LoadModelsAsync(brand.Id);
@@ -129,7 +129,7 @@ namespace FitmentDesk
                 ResetResults();
                 _cbYears.Clear();
                 _cbModifications.Clear();
-                ComboBoxItemData model = _cbModels.SelectedItem as ComboBoxItemData;
+                ComboBoxItemData model = _cbModels.SelectedItem;
                 if (model == null) return;
                 Logger.Log(string.Format("Model selected: {0} (Id={1})", model.Title, model.Id));
 
@@ -153,10 +153,10 @@ namespace FitmentDesk
                 UpdateClearButtonVisibility();
                 ResetResults();
                 _cbModifications.Clear();
-                ComboBoxItemData year = _cbYears.SelectedItem as ComboBoxItemData;
+                ComboBoxItemData year = _cbYears.SelectedItem;
                 // The year loaders need the model id as well as the year. Without both, the step
                 // stops after clearing.
-                ComboBoxItemData model = _cbModels.SelectedItem as ComboBoxItemData;
+                ComboBoxItemData model = _cbModels.SelectedItem;
                 if (year == null || model == null) return;
                 Logger.Log(string.Format("Year selected: {0} for model {1}", year.Title, model.Title));
 
@@ -178,7 +178,7 @@ namespace FitmentDesk
             try
             {
                 UpdateClearButtonVisibility();
-                ComboBoxItemData modification = _cbModifications.SelectedItem as ComboBoxItemData;
+                ComboBoxItemData modification = _cbModifications.SelectedItem;
                 // Losing the modification selection removes the results shown for it.
                 if (modification == null) { ResetResults(); return; }
                 Logger.Log(string.Format("Modification selected: {0} (Id={1})", modification.Title, modification.Id));

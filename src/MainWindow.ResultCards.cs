@@ -283,10 +283,8 @@ namespace FitmentDesk
         /// </summary>
         private string ResolveMountImageUrl(object fitmentObj)
         {
-            if (fitmentObj is Dictionary<string, object>)
+            if (fitmentObj is Dictionary<string, object> fd)
             {
-                var fd = (Dictionary<string, object>)fitmentObj;
-
                 // First priority: explicit URL from API.
                 if (fd.ContainsKey("mount_image_url") && fd["mount_image_url"] != null)
                 {
