@@ -493,15 +493,15 @@ namespace FitmentDesk
                 if (System.IO.File.Exists(iconPath))
                 {
                     // Load 48x48 for big icon (taskbar, alt+tab)
-                    IntPtr hBig48 = LoadImage(IntPtr.Zero, iconPath, 1, 48, 48, LR_LOADFROMFILE);
+                    IntPtr hBig48 = LoadImage(IntPtr.Zero, iconPath, IMAGE_ICON, 48, 48, LR_LOADFROMFILE);
                     // If no 48x48 image can be loaded, 32x32 is tried instead. If both fail, the
                     // big icon is left unchanged.
-                    if (hBig48 == IntPtr.Zero) hBig48 = LoadImage(IntPtr.Zero, iconPath, 1, 32, 32, LR_LOADFROMFILE);
+                    if (hBig48 == IntPtr.Zero) hBig48 = LoadImage(IntPtr.Zero, iconPath, IMAGE_ICON, 32, 32, LR_LOADFROMFILE);
                     // Load 16x16 for small icon (title bar, window menu)
-                    IntPtr hSmall16 = LoadImage(IntPtr.Zero, iconPath, 1, 16, 16, LR_LOADFROMFILE);
+                    IntPtr hSmall16 = LoadImage(IntPtr.Zero, iconPath, IMAGE_ICON, 16, 16, LR_LOADFROMFILE);
                     
-                    if (hBig48 != IntPtr.Zero) SendMessage(hwnd, WM_SETICON, new IntPtr(1), hBig48);   // ICON_BIG
-                    if (hSmall16 != IntPtr.Zero) SendMessage(hwnd, WM_SETICON, new IntPtr(0), hSmall16); // ICON_SMALL
+                    if (hBig48 != IntPtr.Zero) SendMessage(hwnd, WM_SETICON, (IntPtr)ICON_BIG, hBig48);
+                    if (hSmall16 != IntPtr.Zero) SendMessage(hwnd, WM_SETICON, (IntPtr)ICON_SMALL, hSmall16);
                 }
             }
             catch { }
