@@ -199,10 +199,9 @@ namespace FitmentDesk
             catch { }
 
             // Win32 icon binding once the native HWND is initialized
-            EventHandler sourceInitHandler = null;
             // The native window handle exists only once SourceInitialized fires; before that,
             // WindowInteropHelper.Handle is zero and WM_SETICON would have no target.
-            sourceInitHandler = (s, e) =>
+            SourceInitialized += (s, e) =>
             {
                 try
                 {
@@ -226,7 +225,6 @@ namespace FitmentDesk
                 }
                 catch { }
             };
-            SourceInitialized += sourceInitHandler;
 
             // The UI is built first, then the battery types are filled, the step labels are set
             // and the theme is applied.
