@@ -24,7 +24,7 @@ namespace FitmentDesk
             for (int i = 0; i < 7; i++)
                 root.RowDefinitions.Add(new RowDefinition { Height = (i == 4) ? new GridLength(1, GridUnitType.Star) : GridLength.Auto });
 
-            // 1. Header
+            // Header
             _headerBorder = new Border { BorderThickness = new Thickness(0, 0, 0, 1), Padding = new Thickness(24, 14, 24, 14) };
             Grid hdrGrid = new Grid();
             hdrGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
@@ -188,7 +188,7 @@ namespace FitmentDesk
             Grid.SetRow(_headerBorder, 0);
             root.Children.Add(_headerBorder);
 
-            // 2. Settings
+            // Settings
             _pnlSettings = new Border { BorderThickness = new Thickness(0, 0, 0, 1), Padding = new Thickness(24, 18, 24, 18), Visibility = Visibility.Collapsed };
             StackPanel setPanel = new StackPanel();
             _tbSettingsTitle = new TextBlock { Text = I18n.Translate("settings_title"), FontWeight = FontWeights.Bold, FontSize = 14, Margin = new Thickness(0, 0, 0, 14) };
@@ -271,7 +271,7 @@ namespace FitmentDesk
             Grid.SetRow(_pnlSettings, 1);
             root.Children.Add(_pnlSettings);
 
-            // 3. Tabs
+            // Tabs
             _navBorder = new Border { Padding = new Thickness(24, 16, 24, 8) };
             _navTabsPanel = new StackPanel { Orientation = Orientation.Horizontal };
             // "tires" starts as the active tab. These ids are the same strings compared against
@@ -284,7 +284,7 @@ namespace FitmentDesk
             Grid.SetRow(_navBorder, 2);
             root.Children.Add(_navBorder);
 
-            // 4. Filters
+            // Filters
             _filterBorder = new Border { BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(12), Margin = new Thickness(24, 4, 24, 16), Padding = new Thickness(22, 16, 22, 16) };
             StackPanel filterColumnWrap = new StackPanel();
             WrapPanel gridFilters = new WrapPanel { Orientation = Orientation.Horizontal };
@@ -367,7 +367,7 @@ namespace FitmentDesk
             Grid.SetRow(_filterBorder, 3);
             root.Children.Add(_filterBorder);
 
-            // 5. Result Cards pane
+            // Result cards
             ScrollViewer scrollCards = new ScrollViewer { VerticalScrollBarVisibility = ScrollBarVisibility.Auto, Padding = new Thickness(24, 0, 24, 16) };
             StackPanel scrollWrapper = new StackPanel();
 
@@ -415,7 +415,7 @@ namespace FitmentDesk
             Grid.SetRow(scrollCards, 4);
             root.Children.Add(scrollCards);
 
-            // 5.5 Demo banner
+            // Demo banner
             _bdDemoBanner = new Border
             {
                 BorderThickness = new Thickness(0, 1, 0, 0),
@@ -480,7 +480,7 @@ namespace FitmentDesk
             Grid.SetRow(_bdDemoBanner, 5);
             root.Children.Add(_bdDemoBanner);
 
-            // 6. Footer Status Line strip containing direct clickable web link redirection
+            // Footer: status line and website link
             _footerBorder = new Border { BorderThickness = new Thickness(0, 1, 0, 0), Padding = new Thickness(24, 12, 24, 12) };
             Grid footerGrid = new Grid();
             footerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });

@@ -561,7 +561,7 @@ namespace FitmentDesk
             catch (Exception ex) { Logger.LogException("OpenWebsite", ex); }
         }
 
-        // ===== SETTINGS HOVER FLYOUT =====
+        // ===== SETTINGS PANEL =====
 
         private void HideSettingsPanel(object sender, EventArgs e)
         {

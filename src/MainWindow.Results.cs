@@ -13,7 +13,7 @@ namespace FitmentDesk
     public partial class MainWindow : Window
     {
         // ====================================================================
-        // IMAGE ZOOM OVERLAY (click vehicle image → enlarge with close X, ESC closes)
+        // IMAGE ZOOM OVERLAY (click mount image → enlarge with close X, ESC closes)
         // ====================================================================
         private void BuildImageZoomOverlay()
         {

@@ -19,7 +19,7 @@ namespace FitmentDesk
 {
     public partial class MainWindow : Window
     {
-        #region Win32 STA Icon Binding API
+        #region Win32 icon API
         [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         static extern IntPtr LoadImage(IntPtr hinst, string lpszName, uint uType, int cxDesired, int cyDesired, uint fuLoad);
 
@@ -42,7 +42,7 @@ namespace FitmentDesk
         /// </summary>
         private string _activeCategory = "tires";
 
-        // Terminal UI Components
+        // Header
         private Border _headerBorder;
         private TextBlock _tbMainTitle;
         private Border _statusPill;
@@ -57,7 +57,7 @@ namespace FitmentDesk
         private ComboBox _cbLanguage;
         private ComboBox _cbTheme;
         
-        // Settings overlay component (floating drawer)
+        // Settings panel
         private Border _pnlSettings;
         private TextBlock _tbSettingsTitle;
         private TextBlock _tbLblBaseUrl;
@@ -71,12 +71,12 @@ namespace FitmentDesk
         private TextBlock _tbSettingsResult;
         private DispatcherTimer _settingsCloseTimer;
 
-        // Modern Top-Navigation Tab System
+        // Category tabs
         private Border _navBorder;
         private StackPanel _navTabsPanel;
         private Dictionary<string, Button> _tabButtons = new Dictionary<string, Button>();
 
-        // Filtration gradual step-down container panels
+        // Filter steps
         private string _activeBatteryType = "cars";
         private StackPanel _spBatteryTypeGroup;
         private TextBlock _tbLblBatteryType;
@@ -94,7 +94,7 @@ namespace FitmentDesk
         private StackPanel _spModGroup;
         private Button _btnClearFilters;
 
-        // Beautiful overlay preloader
+        // Preloader overlay
         private Grid _overlayPreloader;
         private Border _preloaderCard;
         private TextBlock _tbPreloaderText;
@@ -102,7 +102,7 @@ namespace FitmentDesk
         private RotateTransform _spinnerRotate;
         private int _loadingRefCount = 0;
 
-        // Demo Version Premium Alert & Rate Limit Locks
+        // Demo banner and rate-limit lock
         private Border _bdDemoBanner;
         private TextBlock _tbDemoBannerTitle;
         private TextBlock _tbDemoBannerDesc;
