@@ -79,7 +79,7 @@ namespace FitmentDesk
                 }
                 else
                 {
-                    MessageBox.Show("Помилка завантаження: " + result.ErrorMessage, "Fitment Desk", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    MessageBox.Show("Помилка завантаження: " + result.ErrorMessage, "Fitment Desk", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             catch (Exception ex)
@@ -123,7 +123,7 @@ namespace FitmentDesk
                 }
                 else
                 {
-                    MessageBox.Show("Помилка завантаження: " + result.ErrorMessage, "Fitment Desk", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    MessageBox.Show("Помилка завантаження: " + result.ErrorMessage, "Fitment Desk", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             catch (Exception ex)
